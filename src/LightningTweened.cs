@@ -50,8 +50,7 @@ public class LightningTweened : MonoBehaviour
     {
         if (aSource != null && SoundClips.Length > 0)
         {
-            // Random.value can reach 1, which would index one past the end.
-            aSource.PlayOneShot(SoundClips[Mathf.FloorToInt(SoundClips.Length * Random.value)]);
+            aSource.PlayOneShot(SoundClips[Random.Range(0, SoundClips.Length)]);
         }
     }
 
@@ -59,7 +58,7 @@ public class LightningTweened : MonoBehaviour
     {
         if (LightningVisual != null && LightningVisual.Length > 0)
         {
-            LightningVisual[Mathf.FloorToInt(LightningVisual.Length * Random.value)].CallLightning();
+            LightningVisual[Random.Range(0, LightningVisual.Length)].CallLightning();
         }
     }
 }
