@@ -32,14 +32,14 @@ namespace UnityEngine
                 time += Time.deltaTime;
 
                 MonoBehaviour[] behaviours = scene.SelectMany(go => go.components).OfType<MonoBehaviour>().ToArray();
-                foreach (MonoBehaviour b in behaviours.Where(b => b.isActiveAndEnabled && !b.started))
+                foreach (MonoBehaviour b in behaviours.Where(b => b.gameObject.activeSelf && !b.started))
                 {
                     b.started = true;
                     b.Message("Start");
                 }
                 foreach (string message in new[] { "FixedUpdate", "Update" })
                 {
-                    foreach (MonoBehaviour b in behaviours.Where(b => b.isActiveAndEnabled))
+                    foreach (MonoBehaviour b in behaviours.Where(b => b.gameObject.activeSelf))
                         b.Message(message);
                 }
                 foreach (Coroutine c in coroutines.ToArray())
@@ -139,8 +139,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
-        internal bool isActiveAndEnabled => enabled && gameObject.activeSelf;
     }
 
     public class MonoBehaviour : Behaviour
@@ -336,7 +334,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time => (float)Engine.time;
-        public static float unscaledTime => (float)Engine.unscaledTime;
         public static float deltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
     }
