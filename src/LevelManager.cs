@@ -259,7 +259,11 @@ public class LevelManager : MonoBehaviour
         // Only real campaign runs advance the level, pay currency and commit ammo.
         if (!GameManager.instance.GameIsTutorial)
         {
-            Account.instance.CampaignLevel++;
+            // The account stays on the final level once it is done.
+            if (Account.instance.CampaignLevel + 1 < Campaign.Count)
+            {
+                Account.instance.CampaignLevel++;
+            }
             Account.instance.SoftCurrency += campaignStats.Reward;
             Database.instance.SaveAmmo();
         }

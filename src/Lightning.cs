@@ -21,6 +21,8 @@ public class Lightning : MonoBehaviour
     {
         doLightning = true;
         startTime = Time.time;
+        // A flash stopped by deactivation never reached EndLightning.
+        LightningStarted = false;
         // Cached on enable, so later changes to the intensities are missed until the next enable.
         intensityDiff = endIntensity - startIntensity;
     }

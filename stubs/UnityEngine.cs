@@ -98,6 +98,9 @@ namespace UnityEngine
                 else
                     b.Message("OnDisable");
             }
+            // As in Unity, deactivating a GameObject stops its behaviours' coroutines.
+            if (!value)
+                Engine.coroutines.RemoveAll(c => c.owner.gameObject == this);
         }
 
         public T AddComponent<T>() where T : Component

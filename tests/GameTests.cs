@@ -44,6 +44,22 @@ public class GameTests : SceneTest
         Assert.Equal(1, PlayerPrefs.GetInt("Campaign4Unlocked", 0));
         Assert.Equal(4, Account.instance.CampaignLevel);
         Assert.Equal(reward, Account.instance.SoftCurrency);
+
+        // The final level done, the account stays on it, and the campaign starts it again.
+        Account.instance.CampaignLevel = 23;
+        Program.Command("campaign");
+        Engine.Run(Loading);
+        for (int room = 0; room < 3; room++)
+        {
+            Program.Command("exit");
+            Program.Command("continue");
+            Engine.Run(Loading);
+        }
+        Program.Command("exit");
+        Assert.Equal(23, Account.instance.CampaignLevel);
+        Program.Command("campaign");
+        Engine.Run(Loading);
+        Assert.Same(LevelManager.instance.Campaign[23].Rooms[0].myRoom, LevelManager.instance.currentRoom);
     }
 
     [Theory]

@@ -96,6 +96,12 @@ public class ScriptTests : SceneTest
         Assert.Equal(afterFlash, light.intensity);
         Engine.Run(0.4f);
         Assert.InRange(light.intensity, 7, 10);
+
+        // Deactivated mid-flash, which stops the flash: once active again it flashes after the interval.
+        sky.SetActive(false);
+        sky.SetActive(true);
+        Engine.Run(2.58f);
+        Assert.InRange(light.intensity, 0, 1.5f);
     }
 
     [Fact]
