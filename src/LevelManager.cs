@@ -355,17 +355,17 @@ public class LevelManager : MonoBehaviour
             newHardRoomDatas.Add(Rooms[17]);
             newHardRoomDatas.Add(Rooms[20]);
 
-            CampaignLevel newLevelClass1 = new CampaignLevel();
-            CampaignLevel newLevelClass2 = new CampaignLevel();
-            CampaignLevel newLevelClass3 = new CampaignLevel();
+            CampaignLevel newEasyLevel = new CampaignLevel();
+            CampaignLevel newMediumLevel = new CampaignLevel();
+            CampaignLevel newHardLevel = new CampaignLevel();
 
-            newLevelClass1.Rooms = new List<RoomData>(newEasyRoomDatas);
-            newLevelClass2.Rooms = new List<RoomData>(newMediumRoomDatas);
-            newLevelClass3.Rooms = new List<RoomData>(newHardRoomDatas);
+            newEasyLevel.Rooms = new List<RoomData>(newEasyRoomDatas);
+            newMediumLevel.Rooms = new List<RoomData>(newMediumRoomDatas);
+            newHardLevel.Rooms = new List<RoomData>(newHardRoomDatas);
 
-            easyRooms.Add(newLevelClass1);
-            mediumRooms.Add(newLevelClass2);
-            hardRooms.Add(newLevelClass3);
+            easyRooms.Add(newEasyLevel);
+            mediumRooms.Add(newMediumLevel);
+            hardRooms.Add(newHardLevel);
         }
 
         int easyLevel = 0;
@@ -387,15 +387,15 @@ public class LevelManager : MonoBehaviour
             int randomDiff = diffs[Random.Range(0, diffs.Count)];
             if (randomDiff == 1)
             {
-                newRoom = GetRandomLevel(easyRooms, easyLevel, out easyRooms, out easyLevel);
+                newRoom = GetRandomRoom(easyRooms, easyLevel, out easyRooms, out easyLevel);
             }
             else if (randomDiff == 2)
             {
-                newRoom = GetRandomLevel(mediumRooms, mediumLevel, out mediumRooms, out mediumLevel);
+                newRoom = GetRandomRoom(mediumRooms, mediumLevel, out mediumRooms, out mediumLevel);
             }
             else
             {
-                newRoom = GetRandomLevel(hardRooms, hardLevel, out hardRooms, out hardLevel);
+                newRoom = GetRandomRoom(hardRooms, hardLevel, out hardRooms, out hardLevel);
             }
 
             diffs.Remove(randomDiff);
@@ -424,15 +424,15 @@ public class LevelManager : MonoBehaviour
                 }
                 if (randomDiff == 1)
                 {
-                    newRoom = GetRandomLevel(easyRooms, easyLevel, out easyRooms, out easyLevel);
+                    newRoom = GetRandomRoom(easyRooms, easyLevel, out easyRooms, out easyLevel);
                 }
                 else if (randomDiff == 2)
                 {
-                    newRoom = GetRandomLevel(mediumRooms, mediumLevel, out mediumRooms, out mediumLevel);
+                    newRoom = GetRandomRoom(mediumRooms, mediumLevel, out mediumRooms, out mediumLevel);
                 }
                 else
                 {
-                    newRoom = GetRandomLevel(hardRooms, hardLevel, out hardRooms, out hardLevel);
+                    newRoom = GetRandomRoom(hardRooms, hardLevel, out hardRooms, out hardLevel);
                 }
 
                 diffs.Remove(randomDiff);
@@ -448,7 +448,7 @@ public class LevelManager : MonoBehaviour
 
         // The first room of each three-room level draws from this separate list so each difficulty
         // leads exactly twice.
-        List<int> itemLengths = new List<int> { 1, 1, 2, 2, 3, 3 };
+        List<int> firstRoomDiffs = new List<int> { 1, 1, 2, 2, 3, 3 };
         for (int i = 0; i < 6; i++)
         {
             CampaignLevel newLevel = new CampaignLevel();
@@ -461,14 +461,14 @@ public class LevelManager : MonoBehaviour
                 int randomDiff;
                 if (j == 0)
                 {
-                    randomDiff = itemLengths[Random.Range(0, itemLengths.Count)];
+                    randomDiff = firstRoomDiffs[Random.Range(0, firstRoomDiffs.Count)];
                     // Rooms within one level never repeat a difficulty.
                     while (addedDiffs.Contains(randomDiff))
                     {
-                        randomDiff = itemLengths[Random.Range(0, itemLengths.Count)];
+                        randomDiff = firstRoomDiffs[Random.Range(0, firstRoomDiffs.Count)];
                     }
                     addedDiffs.Add(randomDiff);
-                    itemLengths.Remove(randomDiff);
+                    firstRoomDiffs.Remove(randomDiff);
                 }
                 else
                 {
@@ -483,15 +483,15 @@ public class LevelManager : MonoBehaviour
 
                 if (randomDiff == 1)
                 {
-                    newRoom = GetRandomLevel(easyRooms, easyLevel, out easyRooms, out easyLevel);
+                    newRoom = GetRandomRoom(easyRooms, easyLevel, out easyRooms, out easyLevel);
                 }
                 else if (randomDiff == 2)
                 {
-                    newRoom = GetRandomLevel(mediumRooms, mediumLevel, out mediumRooms, out mediumLevel);
+                    newRoom = GetRandomRoom(mediumRooms, mediumLevel, out mediumRooms, out mediumLevel);
                 }
                 else
                 {
-                    newRoom = GetRandomLevel(hardRooms, hardLevel, out hardRooms, out hardLevel);
+                    newRoom = GetRandomRoom(hardRooms, hardLevel, out hardRooms, out hardLevel);
                 }
 
                 newLevel.Rooms.Add(newRoom);
@@ -556,15 +556,15 @@ public class LevelManager : MonoBehaviour
 
                     if (randomDiff == 1)
                     {
-                        newRoom = GetRandomLevel(easyRooms, easyLevel, out easyRooms, out easyLevel);
+                        newRoom = GetRandomRoom(easyRooms, easyLevel, out easyRooms, out easyLevel);
                     }
                     else if (randomDiff == 2)
                     {
-                        newRoom = GetRandomLevel(mediumRooms, mediumLevel, out mediumRooms, out mediumLevel);
+                        newRoom = GetRandomRoom(mediumRooms, mediumLevel, out mediumRooms, out mediumLevel);
                     }
                     else
                     {
-                        newRoom = GetRandomLevel(hardRooms, hardLevel, out hardRooms, out hardLevel);
+                        newRoom = GetRandomRoom(hardRooms, hardLevel, out hardRooms, out hardLevel);
                     }
 
                     newLevel.Rooms.Add(newRoom);
@@ -581,7 +581,7 @@ public class LevelManager : MonoBehaviour
     /// Takes a random room from the current pool and moves to the next pool once it is empty;
     /// running past the fifth pool throws.
     /// </summary>
-    private RoomData GetRandomLevel(List<CampaignLevel> roomList, int index, out List<CampaignLevel> returnList, out int returnIndex)
+    private RoomData GetRandomRoom(List<CampaignLevel> roomList, int index, out List<CampaignLevel> returnList, out int returnIndex)
     {
         int randomChild = Random.Range(0, roomList[index].Rooms.Count);
         RoomData newRoom = roomList[index].Rooms[randomChild];
