@@ -303,15 +303,15 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     private void SetEarnings()
     {
-        int MaxReward = 0;
-        int MinReward = TotalRoomEarnings / Campaign.Count;
+        int MinReward = 0;
+        int MaxReward = TotalRoomEarnings / Campaign.Count;
 
-        float diff = MinReward - MaxReward;
+        float diff = MaxReward - MinReward;
         for (int i = 0; i < Campaign.Count; i++)
         {
             // Needs at least two levels, or the step divides by zero.
             float curveVal = rewardCurve.Evaluate(1f / (Campaign.Count - 1) * i);
-            Campaign[i].BaseReward = Mathf.CeilToInt(MaxReward + diff * curveVal);
+            Campaign[i].BaseReward = Mathf.CeilToInt(MinReward + diff * curveVal);
         }
         
         // The first three levels are fixed at 500, so Campaign needs at least three entries.
