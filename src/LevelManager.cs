@@ -298,7 +298,7 @@ public class LevelManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Spreads TotalRoomEarnings over the levels by the reward curve; with 18 levels and 9000 total
+    /// Spreads TotalRoomEarnings over the levels by the reward curve; with 24 levels and 12000 total
     /// each gets up to 500 times the curve value.
     /// </summary>
     private void SetEarnings()
@@ -321,7 +321,7 @@ public class LevelManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds 18 levels: three of one room, three of two, six of three and twelve of four.
+    /// Builds 24 levels: three of one room, three of two, six of three and twelve of four.
     /// </summary>
     public void GenerateCampaign()
     {
